@@ -151,8 +151,8 @@ public class GameManager : MonoBehaviour
     {
         for (int HorseID = 0; HorseID < HorseNum; HorseID++)
         {
-            // If two horses touch the line in the same frame, the loop applies the bet once for
-            // each of them. The last horse checked is the one named in the message.
+            // The first horse found touching the line wins; the bet is applied once and the loop
+            // looks no further, even if another horse touches the line in the same frame.
             if (HorseCollider[HorseID].IsTouching(FinishCollider))
             {
                 if (HorseID == ChosenHorse)
@@ -173,6 +173,7 @@ public class GameManager : MonoBehaviour
                 FinishMessage.SetActive(true);
                 FinishText.text = Horses[HorseID].name + " has won the race! " + BetSentence;
                 HasFinished = true;
+                break;
             }
         }
     }
