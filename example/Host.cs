@@ -40,7 +40,7 @@ public class Host
         }
     }
 
-    // Calls the public method of a script in the open scene that the line names, with its whole number.
+    // Calls the public method that the line names on a script of the open scene.
     public void Press(string line)
     {
         var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -80,18 +80,10 @@ public class Host
         {
             foreach (var routine in script.Routines.Keys.ToList())
             {
-                var left = script.Routines[routine] - Time.deltaTime;
-                if (left > 0)
+                // A routine that has ended waits for ever.
+                if ((script.Routines[routine] -= Time.deltaTime) <= 0)
                 {
-                    script.Routines[routine] = left;
-                }
-                else if (routine.MoveNext())
-                {
-                    script.Routines[routine] = (routine.Current as WaitForSeconds)?.seconds ?? 0;
-                }
-                else
-                {
-                    script.Routines.Remove(routine);
+                    script.Routines[routine] = routine.MoveNext() ? (routine.Current as WaitForSeconds)?.seconds ?? 0 : float.MaxValue;
                 }
             }
         }

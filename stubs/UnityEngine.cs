@@ -11,7 +11,7 @@ namespace UnityEngine
     {
         public string name;
 
-        // Set by the host, which takes the object out of its scene.
+        // Set by the host, as are Application.Quitting and SceneManager.Loading.
         public static Action<Object> Destroyed;
 
         public static void Destroy(Object obj)
@@ -22,7 +22,7 @@ namespace UnityEngine
 
     public class GameObject : Object
     {
-        private readonly List<Component> components = new List<Component>();
+        public readonly List<Component> Components = new List<Component>();
 
         public GameObject(string name)
         {
@@ -32,7 +32,6 @@ namespace UnityEngine
 
         public bool activeSelf { get; private set; } = true;
         public Transform transform { get; }
-        public IEnumerable<Component> Components => components;
 
         public void SetActive(bool value)
         {
@@ -42,13 +41,13 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component, new()
         {
             var component = new T { gameObject = this };
-            components.Add(component);
+            Components.Add(component);
             return component;
         }
 
         public T GetComponent<T>()
         {
-            return components.OfType<T>().FirstOrDefault();
+            return Components.OfType<T>().FirstOrDefault();
         }
     }
 
@@ -94,7 +93,7 @@ namespace UnityEngine
     public class Collider2D : Component
     {
         // The width and height of the box around the object's position.
-        public Vector3 size = new Vector3(1, 1, 0);
+        public Vector3 size;
 
         public bool IsTouching(Collider2D other)
         {
@@ -183,7 +182,6 @@ namespace UnityEngine
 
     public static class Application
     {
-        // Set by the host, which ends the program.
         public static Action Quitting;
 
         public static void Quit()
@@ -197,7 +195,6 @@ namespace UnityEngine.SceneManagement
 {
     public static class SceneManager
     {
-        // Set by the host, which opens the scene of that build index after the frame.
         public static Action<int> Loading;
 
         public static void LoadScene(int sceneBuildIndex)

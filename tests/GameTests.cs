@@ -11,52 +11,51 @@ using Xunit;
 public class GameTests
 {
     private readonly StringWriter output = new StringWriter();
+    private readonly Host host;
 
-    // Opens the main menu and plays its first frame.
-    private Host StartGame()
+    // Each test starts at the main menu's first frame.
+    public GameTests()
     {
-        var host = new Host(output);
+        host = new Host(output);
         host.Frame();
-        return host;
     }
 
-    // Plays from the menu to the betting scene's first frame.
-    private Host ToBetting()
+    private void ToBetting()
     {
-        var host = StartGame();
         host.Press("FirstChangeScene");
         host.Frame();
         host.Frame();
-        return host;
     }
 
     // Bets on a horse and opens the race scene, before its first frame.
-    private Host ToRace(int horse, int bet)
+    private void ToRace(int horse, int bet)
     {
-        var host = ToBetting();
+        ToBetting();
         host.Press("BetChange " + bet);
         host.Press("HorseChoice " + horse);
         host.Press("Confirm");
         host.Press("FirstChangeScene");
         host.Frame();
-        return host;
     }
 
-    private static GameObject Find(Host host, string name)
+    private GameObject Find(string name)
     {
         return host.Scene.SingleOrDefault(obj => obj.name == name);
     }
 
-    private static string Text(Host host, string name)
+    private string Text(string name)
     {
-        return Find(host, name).GetComponent<TextMeshProUGUI>().text;
+        return Find(name).GetComponent<TextMeshProUGUI>().text;
     }
 
     [Fact]
     public void MenuResetsTheBalanceAndQuitReachesTheHost()
     {
+        ToBetting();
         PlayerPrefs.SetInt("Coins", 50);
-        var host = StartGame();
+        host.Press("SecondChangeScene");
+        host.Frame();
+        host.Frame();
         Assert.Equal(300, PlayerPrefs.GetInt("Coins"));
 
         host.Press("Quit");
@@ -66,29 +65,23 @@ public class GameTests
     [Fact]
     public void ButtonsOpenTheScenesOfTheTransitionIndices()
     {
-        var host = StartGame();
-        var steps = new[]
+        // Menu to betting, to menu, to betting, to race, to betting, to race, to menu.
+        foreach (var (first, scene) in new[] { (1, "Betting"), (0, "Main menu"), (1, "Betting"), (1, "Race"), (1, "Betting"), (1, "Race"), (0, "Main menu") })
         {
-            ("FirstChangeScene", "Betting"), ("SecondChangeScene", "Main menu"), ("FirstChangeScene", "Betting"),
-            ("FirstChangeScene", "Race"), ("FirstChangeScene", "Betting"), ("FirstChangeScene", "Race"),
-            ("SecondChangeScene", "Main menu"),
-        };
-        foreach (var (button, scene) in steps)
-        {
-            host.Press(button);
+            host.Press(first == 1 ? "FirstChangeScene" : "SecondChangeScene");
             host.Frame();
-            Assert.NotNull(Find(host, scene));
+            Assert.NotNull(Find(scene));
         }
     }
 
     [Fact]
     public void BettingShowsTheBalanceAndRevealsTheCardsOneAtATime()
     {
-        var host = ToBetting();
-        Assert.Equal("300", Text(host, "Coins"));
+        ToBetting();
+        Assert.Equal("300", Text("Coins"));
 
-        // The cards appear at 0.5 s, then every 0.3 s: each check falls between two of them.
-        var cards = Enumerable.Range(1, 4).Select(card => Find(host, "Card " + card)).ToList();
+        // The cards appear at 0.5 s, then every 0.3 s.
+        var cards = Enumerable.Range(1, 4).Select(card => Find("Card " + card)).ToList();
         foreach (var (seconds, shown) in new[] { (0.45f, 0), (0.3f, 1), (0.3f, 2), (0.3f, 3), (0.3f, 4) })
         {
             host.Run(seconds);
@@ -97,35 +90,29 @@ public class GameTests
     }
 
     [Fact]
-    public void StakeMovesByTheChangeBetweenZeroAndTheBalance()
+    public void StakeStaysBetweenZeroAndTheBalanceAndConfirmSavesItWithTheHorse()
     {
-        var host = ToBetting();
+        ToBetting();
         foreach (var (change, bet) in new[] { (250, "250"), (100, "300"), (-400, "0"), (50, "50") })
         {
             host.Press("BetChange " + change);
-            Assert.Equal(bet, Text(host, "Bet"));
+            Assert.Equal(bet, Text("Bet"));
         }
-    }
 
-    [Fact]
-    public void ChoiceAndConfirmSaveTheHorseAndTheBet()
-    {
-        var host = ToBetting();
-        host.Press("BetChange 70");
         host.Press("HorseChoice 2");
         host.Press("Confirm");
         Assert.Equal(2, PlayerPrefs.GetInt("Horse"));
-        Assert.Equal(70, PlayerPrefs.GetInt("Bet"));
+        Assert.Equal(50, PlayerPrefs.GetInt("Bet"));
     }
 
     [Fact]
     public void RaceCountsDownRunsTheHorsesAndNamesTheWinner()
     {
-        var host = ToRace(1, 100);
+        ToRace(1, 100);
         var horses = host.Scene.Where(obj => obj.name.StartsWith("Horse")).ToList();
         host.Run(5);
 
-        // Each horse runs, its animation at half its speed factor: 450 units a second at factor 1.
+        // Each horse runs 450 units a second times its factor, and its animation at half the factor.
         foreach (var horse in horses)
         {
             var animator = horse.GetComponent<Animator>();
@@ -140,7 +127,7 @@ public class GameTests
         var countdown = output.ToString().Split(Environment.NewLine).Where(line => line.StartsWith("Countdown"));
         Assert.Equal(new[] { "Countdown: 3", "Countdown: 2", "Countdown: 1", "Countdown: Go!", "Countdown: hidden" }, countdown);
         Assert.DoesNotContain(host.Scene, obj => horses.Contains(obj));
-        Assert.Matches("^Horse [1-4] has won the race! ", Text(host, "Finish"));
+        Assert.Matches("^Horse [1-4] has won the race! ", Text("Finish"));
     }
 
     [Theory]
@@ -149,14 +136,14 @@ public class GameTests
     [InlineData(new[] { 2, 3 }, "Horse 3 has won the race! Your choice was wrong.", 200)]
     public void ResultIsScoredOnceForTheFirstHorseOnTheLine(int[] onLine, string message, int coins)
     {
-        var host = ToRace(1, 100);
-        foreach (var horse in onLine.Select(lane => Find(host, "Horse " + (lane + 1))))
+        ToRace(1, 100);
+        foreach (var horse in onLine.Select(lane => Find("Horse " + (lane + 1))))
         {
             horse.transform.position = new Vector3(2000, horse.transform.position.y, 0);
         }
 
         host.Run(1);
-        Assert.StartsWith(message, Text(host, "Finish"));
+        Assert.StartsWith(message, Text("Finish"));
         Assert.Equal(coins, PlayerPrefs.GetInt("Coins"));
     }
 }
