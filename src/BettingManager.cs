@@ -21,6 +21,7 @@ public class BettingManager : MonoBehaviour
         
         Coins = PlayerPrefs.GetInt("Coins");
         CoinsText.text = Coins.ToString();
+        PlayerPrefs.SetInt("Bet", 0);
         
         StartCoroutine(CardsAppearance());
     }

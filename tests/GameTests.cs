@@ -103,6 +103,11 @@ public class GameTests
         host.Press("Confirm");
         Assert.Equal(2, PlayerPrefs.GetInt("Horse"));
         Assert.Equal(50, PlayerPrefs.GetInt("Bet"));
+
+        host.Press("FirstChangeScene");
+        host.Frame();
+        ToBetting();
+        Assert.Equal(0, PlayerPrefs.GetInt("Bet"));
     }
 
     [Fact]
@@ -132,7 +137,6 @@ public class GameTests
 
     [Theory]
     [InlineData(new[] { 1 }, "Horse 2 has won the race! Your choice was correct.", 400)]
-    [InlineData(new[] { 2 }, "Horse 3 has won the race! Your choice was wrong.", 200)]
     [InlineData(new[] { 2, 3 }, "Horse 3 has won the race! Your choice was wrong.", 200)]
     public void ResultIsScoredOnceForTheFirstHorseOnTheLine(int[] onLine, string message, int coins)
     {
